@@ -1,0 +1,36 @@
+using UnityEngine;
+using System.Collections;
+
+public class EnergyBrain : MonoBehaviour {
+	public Color startColor;
+	public Color endColor;
+	public float colorSpeedFactor = 1f;
+
+	void OnEnable () {
+		StopCoroutine("updateTiling");
+		StartCoroutine("updateTiling");
+	}
+
+	IEnumerator updateTiling() {
+		float t = 0;
+		float offsetX = 0f;
+		
+		while(true) {
+			Vector2 offset = new Vector2(0,offsetX);
+			
+			offsetX += Time.deltaTime * 50f;
+			if(offsetX > 10f) {
+				offsetX = 0;
+			}
+			
+			renderer.material.SetColor ("_TintColor", Color.Lerp( startColor, endColor, t ));
+			t += Time.deltaTime * colorSpeedFactor;
+			if(t > 1f) {
+				t = 0f;
+			}
+
+			renderer.material.SetTextureOffset("_MainTex", offset);
+			yield return null;
+		}
+	}
+}

@@ -34,6 +34,9 @@ public class AboutDialog : MonoBehaviour
 				// The callback fires one second after the hide animation starts.
 				yield return new WaitForSeconds (1f);
 
+				if (performRestore)
+						InAppShop.shared ().restorePurchases ();
+
 				if (_callback != null)
 						_callback ();
 		}

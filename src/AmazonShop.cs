@@ -36,6 +36,7 @@ public class AmazonShop : AbstractShop
 
 		public override void restorePurchases ()
 		{
+				AmazonIAP.initiatePurchaseUpdatesRequest ();
 		}
 
 		public override bool productAvailable (string itemId)

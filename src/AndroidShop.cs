@@ -47,6 +47,8 @@ public class AndroidShop: AbstractShop {
 	}
 	
 	public override void restorePurchases() {
+		// The inventory's answer fires the restore event for the products it knows.
+		GoogleIAB.queryInventory(_items.Select(item => item.productId).ToArray());
 	}
 	
 	public override bool productAvailable(string itemId) {

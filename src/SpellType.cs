@@ -1,0 +1,6 @@
+public enum SpellType {
+	UraeusProtection,
+	UraeusRevenge,
+	HorusAura,
+	HorusRevenge
+}

@@ -7,6 +7,20 @@ public class SpellDescriptionDialog : MonoBehaviour {
 	public UILabel descriptionLabel = null;
 	public UILabel priceLabel = null;
 	
+	// In the order of SpellType.
+	private static string[] TITLES = {
+		"Uraeus Protection",
+		"Uraeus Revenge",
+		"Horus Aura Cleansing",
+		"Horus Revenge"
+	};
+	private static string[] DESCRIPTIONS = {
+		"The cobra goddess guards you and all that surrounds you.",
+		"The cobra goddess binds the one who harms you.",
+		"The eye of Horus burns away the darkness around you.",
+		"The falcon of the sky returns to your enemy all that was sent."
+	};
+	
 	private SpellType _spellType;
 	private System.Action<SpellType, bool> _callback;
 	
@@ -14,24 +28,8 @@ public class SpellDescriptionDialog : MonoBehaviour {
 		_spellType = spellType;
 		_callback = callback;
 		
-		switch (spellType) {
-		case SpellType.UraeusProtection:
-			titleLabel.text = "Uraeus Protection";
-			descriptionLabel.text = "The cobra goddess guards you and all that surrounds you.";
-			break;
-		case SpellType.UraeusRevenge:
-			titleLabel.text = "Uraeus Revenge";
-			descriptionLabel.text = "The cobra goddess binds the one who harms you.";
-			break;
-		case SpellType.HorusAura:
-			titleLabel.text = "Horus Aura Cleansing";
-			descriptionLabel.text = "The eye of Horus burns away the darkness around you.";
-			break;
-		case SpellType.HorusRevenge:
-			titleLabel.text = "Horus Revenge";
-			descriptionLabel.text = "The falcon of the sky returns to your enemy all that was sent.";
-			break;
-		}
+		titleLabel.text = TITLES[(int)spellType];
+		descriptionLabel.text = DESCRIPTIONS[(int)spellType];
 		
 		// The price shows only when the store lists the spell.
 		priceLabel.text = InAppShop.shared().itemAvailable(spellType) ? InAppShop.shared().itemPrice(spellType) : "";

@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace UnityEngine {
   public static class Engine {
-    public static readonly List<GameObject> objects = new List<GameObject>();
+    internal static readonly List<GameObject> objects = new List<GameObject>();
     public static readonly List<string> log = new List<string>();
     public static TextWriter output = Console.Out;
     public static double time;
@@ -194,9 +194,8 @@ namespace UnityEngine {
 
   public class AudioSource : Component {
     public float volume = 1f;
-    public bool isPlaying;
-    public void Play() { isPlaying = true; Engine.Print("sound: " + name); }
-    public void Stop() { isPlaying = false; }
+    public void Play() { Engine.Print("sound: " + name); }
+    public void Stop() { }
   }
 
   public class ParticleSystem : Component {

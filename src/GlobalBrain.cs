@@ -5,6 +5,7 @@ public class GlobalBrain : MonoBehaviour {
 	public static string PLATFORM_OS = "Android-GooglePlay";
 	
 	private int _backTapped = 0;
+	private float _backTappedTime = 0;
 	private static GlobalBrain _brain = null;
 	
 	public static GlobalBrain shared() {
@@ -32,6 +33,11 @@ public class GlobalBrain : MonoBehaviour {
 		// capture BACK key
 		if(Application.platform == RuntimePlatform.Android) {
 			if (Input.GetKeyUp(KeyCode.Escape)) {
+				// A press more than three seconds after the last one counts as the first again.
+				if(Time.time - _backTappedTime > 3f) {
+					_backTapped = 0;
+				}
+				_backTappedTime = Time.time;
 				_backTapped ++;
 				if(_backTapped >= 2) {
 					Application.Quit();

@@ -317,6 +317,7 @@ namespace UnityEngine {
 
   public static class Time {
     public static float deltaTime = 0.02f;
+    public static float time { get { return (float)Engine.time; } }
   }
 
   public static class Debug {

@@ -293,6 +293,8 @@ public class GameTests {
   public void Back_key_twice_quits_on_Android_only() {
     Start();
     Input.Release(KeyCode.Escape);
+    Engine.Run(4);
+    Input.Release(KeyCode.Escape);
     Engine.Run(0.1);
     Assert.False(Application.quit);
     Input.Release(KeyCode.Escape);

@@ -8,20 +8,20 @@ public class Analytics : UnityEngine.Object
 	/// True only on the first call for a key. The flag is stored under "analytics-" plus the key
 	/// and saved before sending, so a failed send is never retried.
 	/// </summary>
-	private static bool shoudSave(string key){
+	private static bool shouldSave(string key){
 		string pref_key=  string.Format("analytics-{0}" , key);
-		bool shoud_save = UnityEngine.PlayerPrefs.GetInt (pref_key, -1) == -1;
-		if (shoud_save) {
+		bool should_save = UnityEngine.PlayerPrefs.GetInt (pref_key, -1) == -1;
+		if (should_save) {
 			UnityEngine.PlayerPrefs.SetInt (pref_key, 1);
 			UnityEngine.PlayerPrefs.Save ();
 		}
 
-		return shoud_save;
+		return should_save;
 	}
 
 	
 	public static void saveOnce(string key){
-		if (shoudSave (key)) {
+		if (shouldSave (key)) {
 			ParseAnalytics.TrackEventAsync (key);
 						
 		}
@@ -29,7 +29,7 @@ public class Analytics : UnityEngine.Object
 		
 
 	public static void saveOnce(string key, Dictionary<string,string> values){
-		if (shoudSave (key)) {
+		if (shouldSave (key)) {
 			ParseAnalytics.TrackEventAsync (key, values);
 						
 		}

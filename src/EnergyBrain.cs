@@ -13,14 +13,14 @@ public class EnergyBrain : MonoBehaviour {
 
 	IEnumerator updateTiling() {
 		float t = 0;
-		float offsetX = 0f;
+		float offsetY = 0f;
 		
 		while(true) {
-			Vector2 offset = new Vector2(0,offsetX);
+			Vector2 offset = new Vector2(0,offsetY);
 			
-			offsetX += Time.deltaTime * 50f;
-			if(offsetX > 10f) {
-				offsetX = 0;
+			offsetY += Time.deltaTime * 50f;
+			if(offsetY > 10f) {
+				offsetY = 0;
 			}
 			
 			renderer.material.SetColor ("_TintColor", Color.Lerp( startColor, endColor, t ));

@@ -9,7 +9,7 @@ public class AndroidShop: AbstractShop {
 
 	protected void Start() {
 		base.Start();
-		logMessage(string.Format("Start"));
+		logMessage("Start");
 		
 		isDebug = true;
 		

@@ -16,12 +16,12 @@ public class AboutDialog : MonoBehaviour
 				_callback=callback;
 
 				// saving analytics: AboutPanelDisplayed
-				string k = "About Panel Displayed";
+				string key = "About Panel Displayed";
 				Dictionary<string, string> saveValue = new Dictionary<string, string> ();
 				saveValue.Add ("os", GlobalBrain.PLATFORM_OS);
 				// Sent only the first time on this device, since a PlayerPrefs flag blocks any
 				// repeat, even across app runs.
-				Analytics.saveOnce(k, saveValue);
+				Analytics.saveOnce(key, saveValue);
 
 				dialogAnimator.Play ("Dialog-Show");
 		}
@@ -50,10 +50,10 @@ public class AboutDialog : MonoBehaviour
 		{
 
 				// saving analytics: OpenSynorelWebsite
-				string k = "Open Synorel Website";
+				string key = "Open Synorel Website";
 				Dictionary<string, string> saveValue = new Dictionary<string, string> ();
 				saveValue.Add ("os", GlobalBrain.PLATFORM_OS);
-				Analytics.saveOnce(k, saveValue);
+				Analytics.saveOnce(key, saveValue);
 
 				Application.OpenURL ("http://synorel.example/");
 		}

@@ -29,7 +29,7 @@ public abstract class AbstractShop : MonoBehaviour
 
 		protected bool isDebug;
 
-		public abstract void updateAvailableProducts (List<string> itemId, System.Action<bool> callback);
+		public abstract void updateAvailableProducts (List<string> itemsId, System.Action<bool> callback);
 
 		public abstract void purchaseProduct (string itemId, System.Action<PurchaseState, string> callback);
 
